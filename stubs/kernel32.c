@@ -17,11 +17,13 @@ void *GetConsoleWindow(void)
     Window window = strtoul(id, NULL, 0), root, parent, *children = NULL;
     unsigned int count = 0;
     Display *display = XOpenDisplay(NULL);
-    if (display != NULL && XQueryTree(display, window, &root, &parent, &children, &count) && count > 0)
-        window = children[0];
-    if (children != NULL)
-        XFree(children);
     if (display != NULL)
+    {
+        if (XQueryTree(display, window, &root, &parent, &children, &count) && count > 0)
+            window = children[0];
+        if (children != NULL)
+            XFree(children);
         XCloseDisplay(display);
+    }
     return (void *)window;
 }
