@@ -94,15 +94,19 @@ namespace InsertPNG
 
                if (File.Exists(Path))
                {
-                    var Image = new sd.Bitmap(Path);
-                    // Z is a percentage, and integer division truncates: a 200x75 image at Z=150
-                    // is drawn at 300x112. Z=0 gives a zero size.
-                    var Size = new sd.Size(Image.Width * Z / 100, Image.Height * Z / 100);
-                    var Graphics = sd.Graphics.FromHwnd(GetConsoleWindow());
-                    // Nearest-neighbour keeps pixels sharp when zooming instead of blurring them.
-                    Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
-                    // X and Y are pixel offsets within the console window, not character cells.
-                    Graphics.DrawImage(Image, X, Y, Size.Width, Size.Height);
+                    using (var Image = new sd.Bitmap(Path))
+                    {
+                        // Z is a percentage, and integer division truncates: a 200x75 image at Z=150
+                        // is drawn at 300x112. Z=0 gives a zero size.
+                        var Size = new sd.Size(Image.Width * Z / 100, Image.Height * Z / 100);
+                        using (var Graphics = sd.Graphics.FromHwnd(GetConsoleWindow()))
+                        {
+                            // Nearest-neighbour keeps pixels sharp when zooming instead of blurring them.
+                            Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
+                            // X and Y are pixel offsets within the console window, not character cells.
+                            Graphics.DrawImage(Image, X, Y, Size.Width, Size.Height);
+                        }
+                    }
                }
                else
                {
